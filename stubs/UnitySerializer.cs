@@ -1,0 +1,36 @@
+// Replaces the community UnitySerializer helper: only the vector members the game calls, each
+// value a 4-byte float in the machine's byte order.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UnitySerializer
+{
+	List<byte> bytes = new List<byte>();
+	int read;
+
+	public UnitySerializer()
+	{
+	}
+
+	public UnitySerializer(byte[] data)
+	{
+		bytes.AddRange(data);
+	}
+
+	public byte[] ByteArray => bytes.ToArray();
+
+	public void Serialize(Vector3 v)
+	{
+		foreach (float f in new[] { v.x, v.y, v.z })
+		{
+			bytes.AddRange(System.BitConverter.GetBytes(f));
+		}
+	}
+
+	public Vector3 DeserializeVector3()
+	{
+		var data = bytes.ToArray();
+		read += 12;
+		return new Vector3(System.BitConverter.ToSingle(data, read - 12), System.BitConverter.ToSingle(data, read - 8), System.BitConverter.ToSingle(data, read - 4));
+	}
+}
