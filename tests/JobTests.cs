@@ -104,18 +104,18 @@ public class JobTests
 	public void RouteSwapsItsBusStopMarkersForTheLoadedPrefabs()
 	{
 		var route = GameObject.Find("Route").transform;
-		var finish = Program.Make("Bus_Stop_Finish", route).transform;
-		finish.position = new Vector3(1, 2, 3);
-		finish.rotation = Quaternion.Euler(new Vector3(0, 90, 0));
-		finish.localScale = new Vector3(2, 2, 2);
+		Program.Make("Bus_Stop_Finish", route).transform.position = new Vector3(1, 2, 3);
 		var markers = route.gameObject.GetComponentsInChildren<Transform>().Skip(1).ToArray();
+		foreach (var marker in markers)
+		{
+			marker.rotation = Quaternion.Euler(new Vector3(0, marker.position.x * 10, 0));
+			marker.localScale = new Vector3(2, marker.position.y + 1, 2);
+		}
 		Engine.Frame(dt);
 		var stops = route.gameObject.GetComponentsInChildren<Transform>().Skip(1).ToArray();
 		Assert.All(markers, m => Assert.True(m == null));
 		Assert.Equal(new[] { "Bus_Stop", "Bus_Stop_MP", "Bus_Stop_Finish" }, stops.Select(t => t.gameObject.name));
-		Assert.Equal(markers.Select(m => m.position), stops.Select(t => t.position));
-		Assert.Equal(new Vector3(2, 2, 2), stops[2].localScale);
-		Assert.InRange(stops[2].eulerAngles.y, 89.9f, 90.1f);
+		Assert.Equal(markers.Select(m => (m.position, m.rotation, m.localScale)), stops.Select(t => (t.position, t.rotation, t.localScale)));
 		Assert.All(stops, t => Assert.Same(route, t.parent));
 	}
 
