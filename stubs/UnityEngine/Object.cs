@@ -64,11 +64,7 @@ namespace UnityEngine
 			root.transform.position = position;
 			root.transform.rotation = rotation;
 			var copies = originals.Select(g => (GameObject)map[g]).ToList();
-			foreach (var g in copies)
-			{
-				g.asset = false;
-				Engine.scene.Add(g);
-			}
+			Engine.scene.AddRange(copies);
 			foreach (var g in copies.Where(g => g.Live))
 			{
 				foreach (var b in g.components.OfType<MonoBehaviour>())
@@ -116,12 +112,10 @@ namespace UnityEngine
 		public static void DestroyImmediate(Object obj)
 		{
 			var go = (GameObject)obj;
-			foreach (var g in go.Tree().ToList())
+			var tree = go.Tree().ToList();
+			tree.Where(g => g.Live).ToList().ForEach(g => Engine.Send(g, "OnDisable"));
+			foreach (var g in tree)
 			{
-				if (g.Live)
-				{
-					Engine.Send(g, "OnDisable");
-				}
 				g.dead = true;
 				g.components.ForEach(c => c.dead = true);
 				Engine.scene.Remove(g);
@@ -133,7 +127,7 @@ namespace UnityEngine
 	public class GameObject : Object
 	{
 		internal List<Component> components = new List<Component>();
-		internal bool active = true, asset;
+		internal bool active = true;
 
 		public GameObject(string name)
 		{
@@ -146,7 +140,7 @@ namespace UnityEngine
 		public GameObject gameObject => this;
 		public Rigidbody rigidbody => GetComponent<Rigidbody>();
 		public bool activeSelf => active;
-		internal bool Live => active && !dead && !asset && (transform.parent == null || transform.parent.gameObject.Live);
+		internal bool Live => active && !dead && (transform.parent == null || transform.parent.gameObject.Live);
 
 		internal IEnumerable<GameObject> Tree()
 		{
@@ -159,7 +153,7 @@ namespace UnityEngine
 			active = value;
 			if (was != Live)
 			{
-				foreach (var g in Tree().Where(g => g.active))
+				foreach (var g in Tree().Where(g => g == this || g.active))
 				{
 					Engine.Send(g, value ? "OnEnable" : "OnDisable");
 				}
@@ -278,11 +272,7 @@ namespace UnityEngine
 		{
 			if (asset is GameObject go)
 			{
-				foreach (var g in go.Tree())
-				{
-					g.asset = true;
-					Engine.scene.Remove(g);
-				}
+				Engine.scene.RemoveAll(go.Tree().Contains);
 			}
 			assets[path] = asset;
 		}
