@@ -136,14 +136,17 @@ public static class Program
 	}
 
 	/// <summary>
-	/// The player's bus driven forward at 10 m/s, then one frame.
+	/// Frames with the player's bus driven forward at 10 m/s.
 	/// </summary>
-	public static void Drive(MainGameplay main)
+	public static void Drive(MainGameplay main, int frames = 1)
 	{
 		var bus = main.vehicle.rigidbody;
-		bus.velocity = new Vector3(0, 0, 10);
-		bus.position = new Vector3(bus.position.x, bus.position.y, bus.position.z + 10 * dt);
-		Engine.Frame(dt);
+		for (int i = 0; i < frames; i++)
+		{
+			bus.velocity = new Vector3(0, 0, 10);
+			bus.position = new Vector3(bus.position.x, bus.position.y, bus.position.z + 10 * dt);
+			Engine.Frame(dt);
+		}
 	}
 
 	public static void Main()
@@ -209,10 +212,7 @@ public static class Program
 		{
 			GoogleGPGS.Instance().BroadcastUnreliableMessage(main.mp_room_id, message);
 		}
-		for (int frame = 0; frame < 5; frame++)
-		{
-			Drive(main);
-		}
+		Drive(main, 5);
 		System.Console.WriteLine($"remote lights: left signal {remote.leftBlinkers} (lit now {remote.blinkers_left[0].gameObject.activeSelf}), headlight phase {remote.headlight_phase} (low beam {remote.low_beam[0].gameObject.activeSelf}), stop lights {remote.stops[0].gameObject.activeSelf}, horn {remote.sound_horn.isPlaying}");
 	}
 }

@@ -29,8 +29,12 @@ public class UnitySerializer
 
 	public Vector3 DeserializeVector3()
 	{
-		var data = bytes.ToArray();
-		read += 12;
-		return new Vector3(System.BitConverter.ToSingle(data, read - 12), System.BitConverter.ToSingle(data, read - 8), System.BitConverter.ToSingle(data, read - 4));
+		return new Vector3(NextFloat(), NextFloat(), NextFloat());
+	}
+
+	float NextFloat()
+	{
+		read += 4;
+		return System.BitConverter.ToSingle(bytes.GetRange(read - 4, 4).ToArray(), 0);
 	}
 }

@@ -187,10 +187,7 @@ public class JobTests
 		Program.Drive(main);
 		Assert.False(InputController.sWheelPressed);
 		Assert.InRange(wheel.GetAngle(), -60f, -1f);
-		for (int i = 0; i < 30; i++)
-		{
-			Program.Drive(main);
-		}
+		Program.Drive(main, 30);
 		Assert.Equal((0f, 0f), (wheel.GetAngle(), main.vController.steer));
 	}
 
@@ -258,10 +255,7 @@ public class JobTests
 		main.vehicle = bus;
 		main.xp_points = 1250;
 		bus.transform.rotation = Quaternion.Euler(new Vector3(0, 30, 0));
-		for (int i = 0; i < 30; i++)
-		{
-			Program.Drive(main);
-		}
+		Program.Drive(main, 30);
 		Frames(4);
 		GoogleGPGSAgent.OnMessageReceived -= listen;
 		Assert.InRange(sent.Count, 6, 60);
@@ -331,10 +325,7 @@ public class JobTests
 		Program.BuildRemoteBus();
 		main.spawn_id = 3;
 		main.vehicle.transform.rotation = Quaternion.Euler(new Vector3(0, 30, 0));
-		for (int i = 0; i < 60; i++)
-		{
-			Program.Drive(main);
-		}
+		Program.Drive(main, 60);
 		var remote = GameObject.Find("bus1(Clone)").GetComponent<MultiplayerController>();
 		Assert.True(remote.rigidbody.isKinematic);
 		Assert.InRange(Vector3.Distance(remote.transform.position, main.vehicle.transform.position), 1f, 6f);

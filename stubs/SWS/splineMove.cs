@@ -26,10 +26,14 @@ namespace SWS
 			}
 			Vector3 target = waypoints[next].position;
 			float step = speed * Time.deltaTime, distance = Vector3.Distance(transform.position, target);
-			transform.position = distance <= step ? target : Vector3.Lerp(transform.position, target, step / distance);
 			if (distance <= step)
 			{
+				transform.position = target;
 				next++;
+			}
+			else
+			{
+				transform.position = Vector3.Lerp(transform.position, target, step / distance);
 			}
 		}
 	}

@@ -183,6 +183,7 @@ namespace UnityEngine
 
 		public T GetComponent<T>() where T : Component => components.OfType<T>().FirstOrDefault();
 		public Component GetComponent(string type) => components.FirstOrDefault(c => c.GetType().Name == type);
+
 		/// <summary>
 		/// Itself and its active descendants.
 		/// </summary>
