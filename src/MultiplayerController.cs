@@ -53,9 +53,9 @@ public class MultiplayerController : MonoBehaviour
 	{
 		main = GameObject.Find("Main").GetComponent("MainGameplay") as MainGameplay;
 		
-        // Uses the world position of CenterOfMass, although Rigidbody.centerOfMass is in local
-        // space.
-        rigidbody.centerOfMass = CenterOfMass.position;
+        // Rigidbody.centerOfMass is in local space, so the world position of CenterOfMass is taken
+        // into the bus's space.
+        rigidbody.centerOfMass = transform.InverseTransformPoint(CenterOfMass.position);
 		
 		// Starts the sync targets at the spawn pose so LateUpdate does not lerp toward the origin
 		// before the first packet.

@@ -271,7 +271,7 @@ public class JobTests
 	[Fact]
 	public void MultiplayerJoinSpawnsTheSendersBusAtItsSpawnPoint()
 	{
-		Program.BuildRemoteBus();
+		Program.BuildRemoteBus().CenterOfMass.position = new Vector3(0, -1, 2);
 		main.spawn_id = 2;
 		for (int i = 0; i < 5 && GameObject.Find("bus1(Clone)") == null; i++)
 		{
@@ -280,6 +280,7 @@ public class JobTests
 		var remote = GameObject.Find("bus1(Clone)").GetComponent<MultiplayerController>();
 		Assert.Equal(("participant_2", "Andrei"), (remote.participant_id, remote.player_name.text));
 		Assert.Equal(new Vector3(8, 0, 0), remote.transform.position);
+		Assert.Equal(new Vector3(0, -1, 2), remote.rigidbody.centerOfMass);
 		Assert.Same(main, remote.main);
 	}
 

@@ -61,9 +61,17 @@ namespace UnityEngine
 			var root = (GameObject)map[original];
 			root.name += "(Clone)";
 			root.transform.parent_transform = null;
+			var copies = originals.Select(g => (GameObject)map[g]).ToList();
+			// The children keep their place on the copy: moved and turned with its root
+			var turn = rotation.q * System.Numerics.Quaternion.Inverse(root.transform.rotation.q);
+			foreach (var t in copies.Skip(1).Select(g => g.transform))
+			{
+				var p = System.Numerics.Vector3.Transform(Offset(t.position, root.transform.position), turn);
+				t.position = new Vector3(position.x + p.X, position.y + p.Y, position.z + p.Z);
+				t.rotation = new Quaternion { q = turn * t.rotation.q };
+			}
 			root.transform.position = position;
 			root.transform.rotation = rotation;
-			var copies = originals.Select(g => (GameObject)map[g]).ToList();
 			Engine.scene.AddRange(copies);
 			foreach (var g in copies.Where(g => g.Live))
 			{
@@ -73,6 +81,11 @@ namespace UnityEngine
 				}
 			}
 			return root;
+		}
+
+		internal static System.Numerics.Vector3 Offset(Vector3 point, Vector3 origin)
+		{
+			return new System.Numerics.Vector3(point.x - origin.x, point.y - origin.y, point.z - origin.z);
 		}
 
 		static object Remap(object value, Dictionary<object, object> map)
@@ -241,6 +254,12 @@ namespace UnityEngine
 		public void Rotate(Vector3 euler)
 		{
 			rotation = rotation * Quaternion.Euler(euler);
+		}
+
+		public Vector3 InverseTransformPoint(Vector3 point)
+		{
+			var p = System.Numerics.Vector3.Transform(Object.Offset(point, position), System.Numerics.Quaternion.Inverse(rotation.q));
+			return new Vector3(p.X / localScale.x, p.Y / localScale.y, p.Z / localScale.z);
 		}
 	}
 
