@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using N = System.Numerics;
 
 namespace UnityEngine
 {
@@ -63,10 +64,10 @@ namespace UnityEngine
 			root.transform.parent_transform = null;
 			var copies = originals.Select(g => (GameObject)map[g]).ToList();
 			// The children keep their place on the copy: moved and turned with its root
-			var turn = rotation.q * System.Numerics.Quaternion.Inverse(root.transform.rotation.q);
+			var turn = rotation.q * N.Quaternion.Inverse(root.transform.rotation.q);
 			foreach (var t in copies.Skip(1).Select(g => g.transform))
 			{
-				var p = System.Numerics.Vector3.Transform(Offset(t.position, root.transform.position), turn);
+				var p = N.Vector3.Transform(t.position.n - root.transform.position.n, turn);
 				t.position = new Vector3(position.x + p.X, position.y + p.Y, position.z + p.Z);
 				t.rotation = new Quaternion { q = turn * t.rotation.q };
 			}
@@ -81,11 +82,6 @@ namespace UnityEngine
 				}
 			}
 			return root;
-		}
-
-		internal static System.Numerics.Vector3 Offset(Vector3 point, Vector3 origin)
-		{
-			return new System.Numerics.Vector3(point.x - origin.x, point.y - origin.y, point.z - origin.z);
 		}
 
 		static object Remap(object value, Dictionary<object, object> map)
@@ -258,7 +254,7 @@ namespace UnityEngine
 
 		public Vector3 InverseTransformPoint(Vector3 point)
 		{
-			var p = System.Numerics.Vector3.Transform(Object.Offset(point, position), System.Numerics.Quaternion.Inverse(rotation.q));
+			var p = N.Vector3.Transform(point.n - position.n, N.Quaternion.Inverse(rotation.q));
 			return new Vector3(p.X / localScale.x, p.Y / localScale.y, p.Z / localScale.z);
 		}
 	}

@@ -30,6 +30,7 @@ namespace UnityEngine
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 		public static Vector3 zero => new Vector3(0, 0, 0);
 		public float magnitude => (float)System.Math.Sqrt(x * x + y * y + z * z);
+		internal N.Vector3 n => new N.Vector3(x, y, z);
 		public static float Distance(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z).magnitude;
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => new Vector3(Mathf.Lerp(a.x, b.x, t), Mathf.Lerp(a.y, b.y, t), Mathf.Lerp(a.z, b.z, t));
 		public override string ToString() => $"({x:0.0}, {y:0.0}, {z:0.0})";
