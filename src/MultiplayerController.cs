@@ -98,23 +98,23 @@ public class MultiplayerController : MonoBehaviour
 			// RECEIVE FROM OWNER POSITION INFORMATION (EVERY 0.1 seconds)
 			if(byteArray[0] == 0)
 			{
-				// The first byte is the message type; Identify strips it before the vector is
-				// deserialized.
-				dsrlzr = new UnitySerializer(Identify(byteArray));
+				// The first byte is the message type; RemoveIdentifier strips it before the
+				// vector is deserialized.
+				dsrlzr = new UnitySerializer(RemoveIdentifier(byteArray));
 				syncPosition = dsrlzr.DeserializeVector3();
 			}
 			
 			// RECEIVE FROM OWNER EULER ANGLES INFORMATION ROTATION (EVERY 0.1 seconds)
 			else if(byteArray[0] == 1)
 			{
-				dsrlzr = new UnitySerializer(Identify(byteArray));
+				dsrlzr = new UnitySerializer(RemoveIdentifier(byteArray));
 				syncRotation = Quaternion.Euler(dsrlzr.DeserializeVector3());
 			}
 			
 			// RECEIVE FROM OWNER VELOCITY INFORMATION (EVERY 0.1 seconds)
 			else if(byteArray[0] == 2)
 			{
-				dsrlzr = new UnitySerializer(Identify(byteArray));
+				dsrlzr = new UnitySerializer(RemoveIdentifier(byteArray));
 				syncVelocity = dsrlzr.DeserializeVector3();
 			}
 			
@@ -202,7 +202,7 @@ public class MultiplayerController : MonoBehaviour
 	/// <summary>
 	/// Returns a copy without the leading type byte; a one-byte input yields an empty array.
 	/// </summary>
-	private byte[] Identify(byte[] bytes)
+	private byte[] RemoveIdentifier(byte[] bytes)
 	{
 		byte[] new_bytes = new byte[bytes.Length-1];
 		

@@ -109,7 +109,7 @@ public class MultiplayerMain : MonoBehaviour
 	}
 	
 	// FUNCTION TO REMOVE BYTES IDENTIFIER (first byte)					
-	private byte[] Identify(byte[] bytes)
+	private byte[] RemoveIdentifier(byte[] bytes)
 	{
 		byte[] new_bytes = new byte[bytes.Length-1];
 		
@@ -172,7 +172,7 @@ public class MultiplayerMain : MonoBehaviour
 			{
 				int i = GetPlayerIndex(senderParticipantId);
 				
-				byte[] new_array = Identify(byteArray);
+				byte[] new_array = RemoveIdentifier(byteArray);
 				
 				string new_name = System.Text.Encoding.UTF8.GetString(new_array);
 
@@ -191,7 +191,7 @@ public class MultiplayerMain : MonoBehaviour
 		{			
 			if(AlreadyAdded(senderParticipantId) == true) // daca e deja adaugat in lista
 			{
-				byte[] new_array = Identify(byteArray);
+				byte[] new_array = RemoveIdentifier(byteArray);
 				
 				// ToInt32 needs 4 bytes after the type byte.
 				if(new_array.Length < 4)
