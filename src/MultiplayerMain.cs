@@ -14,7 +14,6 @@ public class MultiplayerMain : MonoBehaviour
 	int players_index;
 
     UnitySerializer srlzr;
-    UnitySerializer dsrlzr;
 	
 	float last_update_send;
 
