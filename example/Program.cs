@@ -53,7 +53,7 @@ public static class Program
 		var multiplayer = main_go.AddComponent<MultiplayerMain>();
 		multiplayer.main = main;
 		multiplayer.SpawnPoints = Enumerable.Range(0, 4).Select(i => Make("SpawnPoint" + i).transform).ToArray();
-		for (int i = 0; i < 4; i++)
+		for (int i = 0; i < multiplayer.SpawnPoints.Length; i++)
 		{
 			multiplayer.SpawnPoints[i].position = new Vector3(i * 4, 0, 0);
 		}
@@ -91,7 +91,7 @@ public static class Program
 		passenger.path_follow = passenger.gameObject.AddComponent<SWS.splineMove>();
 		passenger.path_points = Enumerable.Range(0, 5).Select(i => Make(name + "Point" + i).transform).ToArray();
 		passenger.path_follow.waypoints = passenger.path_points;
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < passenger.path_points.Length; i++)
 		{
 			passenger.path_points[i].position = new Vector3(8, 0, i);
 		}
@@ -144,7 +144,7 @@ public static class Program
 		for (int i = 0; i < frames; i++)
 		{
 			bus.velocity = new Vector3(0, 0, 10);
-			bus.position = new Vector3(bus.position.x, bus.position.y, bus.position.z + 10 * dt);
+			bus.position = new Vector3(bus.position.x, bus.position.y, bus.position.z + bus.velocity.z * dt);
 			Engine.Frame(dt);
 		}
 	}
