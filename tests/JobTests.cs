@@ -1,4 +1,4 @@
-// One test a job of ../shared/JOBS.md, then the rules the jobs rest on. Each builds the example's
+// One test a job the game does, then the rules the jobs rest on. Each builds the example's
 // scene in an empty engine scene and runs the scripts with Engine.Frame, as the game runs them.
 using System.Collections.Generic;
 using System.Linq;
